@@ -113,6 +113,10 @@ public class SocialFB : SingletonPersistent<SocialFB>
 			if (onProfileUpdate != null){
 				onProfileUpdate();
 			}
+
+			if (Facebook.Unity.FB.IsLoggedIn) {
+				GetProfileData();
+			}
 		}
 
 		HandleResult(result);
