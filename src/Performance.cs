@@ -34,7 +34,7 @@ public class Performance : SingletonPersistent<Performance>
 	private AbracatapraSettings curSettings;
 	
 	private float FPS;
-	private float minFPS;
+	private float minFPS = 1000;
 	private float lastMinFPS;
 	public bool logMaterialCount;
 
@@ -112,7 +112,7 @@ public class Performance : SingletonPersistent<Performance>
 			{
 			yield return new WaitForSeconds(FPSUpdateFrequency);
 			
-			lastMinFPS = FPS;
+			lastMinFPS = minFPS;
 			// Reset above any real rate so the first frame of the next window sets the new low.
 			minFPS = 1000;
 			}

@@ -72,6 +72,7 @@ public class SegmentGlow : SpriteBase {
 						GameManager.Destroy(gameObject);
 					} else {
 						gameObject.SetActive(false);
+						doFade = false;
 					}
 
 					return;

@@ -1,0 +1,3 @@
+public enum MagicColor {
+	Red, Green, Yellow, Blue, Gray
+}

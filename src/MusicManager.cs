@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// Plays one music track at a time, kept across scenes.
+public class MusicManager : SingletonPersistent<MusicManager> {
+	private string trackName;
+	private AudioObject track;
+
+	/// Starts the named track unless it already plays.
+	public void PlayMusic(string name, bool loop) {
+		if (track != null && trackName == name) {
+			return;
+		}
+		if (track != null) {
+			Destroy(track.gameObject);
+		}
+		trackName = name;
+		track = AudioController.Play(name);
+		track.GetComponent<AudioSource>().loop = loop;
+		track.transform.parent = transform;
+	}
+}

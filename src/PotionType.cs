@@ -1,0 +1,3 @@
+public enum PotionType {
+	Vision, ReviveWeak, ReviveStrong, NoTimer
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// A stage chooser button: its stage file, and a lock until enough stars are earned in all stages.
+public class UIStageButton : MonoBehaviourBase {
+	public TextAsset stageFile;
+	public GameObject highlightObject;
+	public GameObject lockObject;
+
+	public bool DoHighlight { get; set; }
+	public int LockStarsEarned { get; set; }
+
+	public bool IsLocked { get; private set; }
+
+	public void UpdateButton() {
+		SaveManager saveManager = SingletonPersistent<SaveManager>.Instance;
+		int stars = 0;
+		for (int stage = 0; stage < saveManager.stageEssentials.Length; stage++) {
+			for (int level = 0; level < saveManager.GetStageEssentials(stage).levelCount; level++) {
+				stars += saveManager.GetLevelStars(stage, level).StarsEarned;
+			}
+		}
+		IsLocked = stars < LockStarsEarned;
+
+		if (highlightObject != null) {
+			highlightObject.SetActive(DoHighlight);
+		}
+		if (lockObject != null) {
+			lockObject.SetActive(IsLocked);
+		}
+	}
+}

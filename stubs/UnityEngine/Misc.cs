@@ -1,0 +1,101 @@
+// Stand-in for the Unity engine's services (the engine is not here): Time, Debug, PlayerPrefs, WWW, WWWForm, Application, Screen, SystemInfo, GUILayout, SceneManager.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+
+namespace UnityEngine {
+	public static class Time {
+		internal static double now;
+		public static float time => (float)now;
+		// Scaled by timeScale.
+		public static float deltaTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float timeScale { get; set; } = 1f;
+		public static int frameCount { get; internal set; }
+	}
+
+	public static class Debug {
+		public static void Log(object message, Object context = null) => Console.WriteLine(message);
+		public static void LogWarning(object message, Object context = null) => Console.WriteLine("Warning: " + message);
+		public static void LogError(object message, Object context = null) => Console.Error.WriteLine("Error: " + message);
+	}
+
+	// Kept in memory for the run.
+	public static class PlayerPrefs {
+		static Dictionary<string, object> prefs = new Dictionary<string, object>();
+		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
+		public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+		public static void SetString(string key, string value) => prefs[key] = value;
+		public static void SetInt(string key, int value) => prefs[key] = value;
+		public static bool HasKey(string key) => prefs.ContainsKey(key);
+		public static void DeleteKey(string key) => prefs.Remove(key);
+		public static void DeleteAll() => prefs.Clear();
+		public static void Save() { }
+	}
+
+	// No network here: every request is done at once and fails.
+	public class WWW {
+		public WWW(string url, WWWForm form = null) { error = "No network to reach " + url; }
+		public bool isDone => true;
+		public string error { get; }
+		public Texture2D texture => new Texture2D(8, 8);
+	}
+
+	public class WWWForm {
+		List<(string name, byte[] data, string file, string mime)> parts = new List<(string, byte[], string, string)>();
+		const string boundary = "form-boundary-7MA4YWxk";
+		public void AddField(string fieldName, string value) => parts.Add((fieldName, Encoding.UTF8.GetBytes(value), null, null));
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) =>
+			parts.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
+		bool Multipart => parts.Any(p => p.file != null);
+		// The encoded body: url-encoded fields, or multipart when a file is attached.
+		public byte[] data {
+			get {
+				if (!Multipart) return Encoding.UTF8.GetBytes(string.Join("&", parts.Select(p => WebUtility.UrlEncode(p.name) + "=" + WebUtility.UrlEncode(Encoding.UTF8.GetString(p.data)))));
+				MemoryStream m = new MemoryStream();
+				foreach (var p in parts) {
+					string head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + p.name + "\"" + (p.file == null ? "" : "; filename=\"" + p.file + "\"\r\nContent-Type: " + p.mime) + "\r\n\r\n";
+					m.Write(Encoding.UTF8.GetBytes(head));
+					m.Write(p.data);
+					m.Write(Encoding.UTF8.GetBytes("\r\n"));
+				}
+				m.Write(Encoding.UTF8.GetBytes("--" + boundary + "--\r\n"));
+				return m.ToArray();
+			}
+		}
+	}
+
+	public static class Application {
+		public static bool isEditor => false;
+	}
+
+	public static class Screen {
+		public static int width = 800, height = 480;
+	}
+
+	public enum DeviceType { Unknown, Handheld, Console, Desktop }
+
+	public static class SystemInfo {
+		public static DeviceType deviceType = DeviceType.Desktop;
+	}
+
+	public static class GUILayout {
+		// The labels drawn in the last OnGUI pass.
+		public static IList<string> Labels = new List<string>();
+		public static void Label(string text) => Labels.Add(text);
+	}
+}
+
+namespace UnityEngine.SceneManagement {
+	public static class SceneManager {
+		// Within a frame the load happens at its end; outside one, at once.
+		public static void LoadScene(string sceneName) {
+			if (Host.inFrame) Host.pendingScene = sceneName;
+			else Host.Load(sceneName);
+		}
+	}
+}
