@@ -68,8 +68,9 @@ public class MagicFightManager : Singleton<MagicFightManager> {
 		// param is the left side's share, so a left attack pushes it up toward the right end.
 		bool fromLeft = attacker.side == FightSide.Left;
 		float defenderEnd = fromLeft ? 1f - paramLimit : paramLimit;
-		energyBeam.param = Mathf.Clamp(energyBeam.param + (fromLeft ? charge : -charge) * paramPerCharge, paramLimit, 1f - paramLimit);
-		if (energyBeam.param == defenderEnd) {
+		float param = energyBeam.param + (fromLeft ? charge : -charge) * paramPerCharge;
+		energyBeam.param = Mathf.Clamp(param, paramLimit, 1f - paramLimit);
+		if (fromLeft ? param >= defenderEnd - 0.0001f : param <= defenderEnd + 0.0001f) {
 			Debug.Log("Fight won by the " + attacker.side + " side");
 			isFighting = false;
 			attacker.EndFight(true);

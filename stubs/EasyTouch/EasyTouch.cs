@@ -28,15 +28,11 @@ public static class EasyTouch {
 		if (gesture.pickObject == null && cam != null && Physics.Raycast(cam.ScreenPointToRay(gesture.position), out hit)) {
 			gesture.pickObject = hit.collider.gameObject;
 		}
-		if (On_SimpleTap != null) {
-			On_SimpleTap(gesture);
-		}
+		On_SimpleTap?.Invoke(gesture);
 	}
 
 	/// Host side: one drag step at the gesture's position.
 	public static void RaiseDrag(Gesture gesture) {
-		if (On_Drag != null) {
-			On_Drag(gesture);
-		}
+		On_Drag?.Invoke(gesture);
 	}
 }

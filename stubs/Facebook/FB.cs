@@ -66,9 +66,7 @@ namespace Facebook.Unity {
 
 		public static void Init(InitDelegate onInitComplete) {
 			IsInitialized = true;
-			if (onInitComplete != null) {
-				onInitComplete();
-			}
+			onInitComplete?.Invoke();
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
@@ -88,18 +86,16 @@ namespace Facebook.Unity {
 				AccessToken old = AccessToken.CurrentAccessToken;
 				List<string> granted = (old != null ? old.Permissions : Enumerable.Empty<string>()).Union(permissions).ToList();
 				AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId, Permissions = granted };
-				result.ResultDictionary = new Dictionary<string, object> { { "user_id", LocalUserId }, { "granted_permissions", string.Join(",", granted) } };
+				result.ResultDictionary = new Dictionary<string, object> { { "user_id", LocalUserId } };
 			}
-			if (callback != null) {
-				callback(result);
-			}
+			callback?.Invoke(result);
 		}
 
 		public static void LogOut() {
 			AccessToken.CurrentAccessToken = null;
 		}
 
-		/// Answers "me?fields=..." (id, name, first_name, last_name), "me/picture?redirect=false" (GET) and "me/photos" (POST, needs publish_actions) for the signed-in user.
+		/// Answers "me?fields=..." (id, name, first_name), "me/picture?redirect=false" (GET) and "me/photos" (POST, needs publish_actions) for the signed-in user.
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData = null) {
 			Result result = new Result();
 			string[] parts = query.TrimStart('/').Split('?');
@@ -109,14 +105,9 @@ namespace Facebook.Unity {
 			if (!IsInitialized || token == null) {
 				result.Error = "No user is signed in";
 			} else if (path == "me" && method == HttpMethod.GET) {
-				string name = LocalUserName;
-				int space = name.IndexOf(' ');
-				Dictionary<string, string> user = new Dictionary<string, string> {
-					{ "id", LocalUserId }, { "name", name },
-					{ "first_name", space < 0 ? name : name.Substring(0, space) }, { "last_name", space < 0 ? "" : name.Substring(space + 1) } };
-				string fields;
+				Dictionary<string, string> user = new Dictionary<string, string> { { "id", LocalUserId }, { "name", LocalUserName }, { "first_name", LocalUserName.Split(' ')[0] } };
 				result.ResultDictionary = new Dictionary<string, object>();
-				foreach (string field in (args.TryGetValue("fields", out fields) ? fields : "id,name").Split(',')) {
+				foreach (string field in (args.GetValueOrDefault("fields") ?? "id,name").Split(',')) {
 					string v;
 					if (!user.TryGetValue(field, out v)) {
 						result.Error = "Unknown field " + field;
@@ -125,9 +116,9 @@ namespace Facebook.Unity {
 					}
 					result.ResultDictionary[field] = v;
 				}
-			} else if (path == "me/picture" && method == HttpMethod.GET && args.ContainsKey("redirect") && args["redirect"] == "false") {
+			} else if (path == "me/picture" && method == HttpMethod.GET && args.GetValueOrDefault("redirect") == "false") {
 				result.ResultDictionary = new Dictionary<string, object> {
-					{ "data", new Dictionary<string, object> { { "url", "file:///local-user/" + LocalUserId + "/picture.png" }, { "is_silhouette", true } } } };
+					{ "data", new Dictionary<string, object> { { "url", "file:///local-user/" + LocalUserId + "/picture.png" } } } };
 			} else if (path == "me/photos" && method == HttpMethod.POST) {
 				if (!token.Permissions.Contains("publish_actions")) {
 					result.Error = "publish_actions permission is needed";
@@ -138,9 +129,7 @@ namespace Facebook.Unity {
 			} else {
 				result.Error = "Unknown query " + method + " " + query;
 			}
-			if (callback != null) {
-				callback(result);
-			}
+			callback?.Invoke(result);
 		}
 	}
 }

@@ -11,11 +11,11 @@ namespace Holoville.HOTween {
 
 	/// Makes tweens and advances them each engine frame on scaled time.
 	public static class HOTween {
-		static readonly List<Tweener> tweens = new List<Tweener>();
+		internal static readonly List<Tweener> tweens = new List<Tweener>();
 		static GameObject driver;
 
 		static HOTween() {
-			Host.OnReset += () => { tweens.Clear(); driver = null; };
+			Host.OnReset += tweens.Clear;
 		}
 
 		public static Tweener To(object target, float duration, TweenParms parms) {
@@ -40,47 +40,33 @@ namespace Holoville.HOTween {
 				driver.AddComponent<HOTweenDriver>();
 				UnityEngine.Object.DontDestroyOnLoad(driver);
 			}
-			Remember(tween);
+			tweens.Add(tween);
 			return tween;
-		}
-
-		internal static void Remember(Tweener tween) {
-			if (!tweens.Contains(tween)) {
-				tweens.Add(tween);
-			}
-		}
-
-		internal static void Forget(Tweener tween) {
-			tweens.Remove(tween);
-		}
-
-		internal static void Step(float dt) {
-			foreach (Tweener tween in tweens.ToArray()) {
-				tween.Step(dt);
-			}
 		}
 	}
 
 	/// The hidden object whose Update advances the tweens.
 	class HOTweenDriver : MonoBehaviour {
 		void Update() {
-			HOTween.Step(Time.deltaTime);
+			foreach (Tweener tween in HOTween.tweens.ToArray()) {
+				tween.Step(Time.deltaTime);
+			}
 		}
 	}
 
 	/// A Vector3 path through points, walked at even speed along its length.
 	public class PlugVector3Path {
 		readonly Vector3[] points;
+		readonly float length;
 
 		public PlugVector3Path(Vector3[] points, PathType pathType) {
 			this.points = points;
-		}
-
-		public Vector3 Eval(float t) {
-			float length = 0f;
 			for (int i = 1; i < points.Length; i++) {
 				length += Vector3.Distance(points[i - 1], points[i]);
 			}
+		}
+
+		public Vector3 Eval(float t) {
 			float d = t * length;
 			for (int i = 1; i < points.Length; i++) {
 				float seg = Vector3.Distance(points[i - 1], points[i]);
@@ -96,16 +82,12 @@ namespace Holoville.HOTween {
 	/// A tween's settings, chained.
 	public class TweenParms {
 		internal readonly List<Tweener.PropTween> props = new List<Tweener.PropTween>();
-		internal EaseType ease = EaseType.EaseOutCubic;
+		internal EaseType ease = EaseType.EaseOutCubic; // the default ease here
 		internal Action<TweenEvent> onComplete;
 		internal bool autoKill = true;
 		internal int loops = 1;
 
-		public TweenParms Prop(string name, object value) {
-			return Prop(name, value, false);
-		}
-
-		public TweenParms Prop(string name, object value, bool relative) {
+		public TweenParms Prop(string name, object value, bool relative = false) {
 			props.Add(new Tweener.PropTween { name = name, value = value, relative = relative });
 			return this;
 		}
@@ -181,12 +163,14 @@ namespace Holoville.HOTween {
 			elapsed = 0f;
 			loopsDone = 0;
 			Apply(0f);
-			HOTween.Remember(this);
+			if (!HOTween.tweens.Contains(this)) {
+				HOTween.tweens.Add(this);
+			}
 		}
 
 		public void Kill() {
 			killed = true;
-			HOTween.Forget(this);
+			HOTween.tweens.Remove(this);
 		}
 
 		internal void Step(float dt) {
@@ -207,11 +191,9 @@ namespace Holoville.HOTween {
 			}
 			Apply(1f);
 			// Without AutoKill a finished tween stays at its end, ready for Restart.
-			HOTween.Forget(this);
+			HOTween.tweens.Remove(this);
 			killed = parms.autoKill;
-			if (parms.onComplete != null) {
-				parms.onComplete(new TweenEvent(this));
-			}
+			parms.onComplete?.Invoke(new TweenEvent(this));
 		}
 
 		void Apply(float t) {

@@ -78,7 +78,7 @@ public class FractalNoise {
 		}
 	}
 
-	/// Hybrid multifractal: each octave's (noise + offset) is added in proportion to the running product of the ones before (capped at 1), so rough parts get rougher; a fractional last octave is added in part.
+	/// Each octave's (noise + offset) adds in proportion to the running product of those before (capped at 1); a fractional last octave adds in part.
 	public float HybridMultifractal(float x, float y, float offset) {
 		float result = (noise.Noise(x, y) + offset) * weights[0];
 		float weight = result;

@@ -68,9 +68,7 @@ public class tk2dAnimatedSprite : tk2dSprite {
 			CurrentFrame = current.frameCount - 1;
 			int clipId = GetClipIdByName(current.name);
 			current = null;
-			if (animationCompleteDelegate != null) {
-				animationCompleteDelegate(this, clipId);
-			}
+			animationCompleteDelegate?.Invoke(this, clipId);
 		}
 	}
 }

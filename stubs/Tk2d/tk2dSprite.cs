@@ -30,10 +30,10 @@ public class tk2dSprite : MonoBehaviour {
 		SetSprite(GetSpriteIdByName(name));
 	}
 
-	/// Local bounds of the whole sprite: centred, the definition's size times the scale.
+	/// Local bounds of the whole sprite: centred, the definition's size times the scale (negative on a flipped axis).
 	public Bounds GetUntrimmedBounds() {
 		Vector3 size = Collection.spriteDefinitions[spriteId].boundsSize;
-		return new Bounds(Vector3.zero, new Vector3(Mathf.Abs(size.x * scale.x), Mathf.Abs(size.y * scale.y), Mathf.Abs(size.z * scale.z)));
+		return new Bounds(Vector3.zero, new Vector3(size.x * scale.x, size.y * scale.y, size.z * scale.z));
 	}
 }
 
