@@ -270,7 +270,7 @@ public class EffectsTests : EngineTest {
 		Assert.Equal(5f, g.Sprite.scale.x, 3);
 	}
 
-	// Fails on the first commit: the finished fade-out stays on (doFade), so the next Update hides the glow again.
+	// The finished fade-out must end, or the next Update hides the boosted glow again.
 	[Fact]
 	public void SegmentGlowBoostShowsAGlowHiddenByAFadeOut() {
 		var g = Hidden();
@@ -279,7 +279,7 @@ public class EffectsTests : EngineTest {
 		Assert.True(g.gameObject.activeSelf);
 	}
 
-	// Fails on the tk2d stand-in: GetUntrimmedBounds drops the scale's sign, so the width ratio turns negative and flips the sprite.
+	// The width ratio keeps the scale's sign, so a mirrored sprite is not flipped back each frame.
 	[Fact]
 	public void SegmentGlowKeepsAMirroredSpriteMirrored() {
 		var g = Glow(true, -1f);

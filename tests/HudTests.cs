@@ -115,8 +115,9 @@ public class HudTests : EngineTest {
 		Host.Frame(0.02f);
 		Assert.Equal("FPS: 0, 50", GUILayout.Labels.Single());
 		Assert.True(p.IsSolidFrameRate);
-		Run(0.6f, 0.04f);
-		Assert.Equal("FPS: 25, 25", GUILayout.Labels.Single());
+		Host.Frame(0.1f);
+		Run(0.44f, 0.04f);
+		Assert.Equal("FPS: 10, 25", GUILayout.Labels.Single());
 		Assert.False(p.IsSolidFrameRate);
 		gm.targetFrameRate = 30;
 		p.showFPS = false;

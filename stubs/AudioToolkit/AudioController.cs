@@ -3,7 +3,6 @@ using UnityEngine;
 
 /// A playing sound: an object with an AudioSource, removed once its delay and play time have passed unless it loops.
 public class AudioObject : MonoBehaviour {
-	public string audioID;
 	public float timeLeft;
 
 	void Update() {
@@ -27,7 +26,6 @@ public static class AudioController {
 		GameObject go = new GameObject("AudioObject " + audioID);
 		go.AddComponent<AudioSource>().volume = volume;
 		AudioObject audio = go.AddComponent<AudioObject>();
-		audio.audioID = audioID;
 		audio.timeLeft = delay + Mathf.Max(ClipLength - startTime, 0f);
 		return audio;
 	}

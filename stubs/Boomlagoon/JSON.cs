@@ -5,8 +5,6 @@ using System.Text.Json;
 using UnityEngine;
 
 namespace Boomlagoon.JSON {
-	public enum JSONValueType { String, Number, Object, Array, Boolean, Null }
-
 	/// A JSON object: values by key.
 	public class JSONObject {
 		readonly Dictionary<string, JSONValue> values = new Dictionary<string, JSONValue>();
@@ -14,10 +12,6 @@ namespace Boomlagoon.JSON {
 		/// The value of key, null when missing.
 		public JSONValue this[string key] {
 			get { JSONValue v; return values.TryGetValue(key, out v) ? v : null; }
-		}
-
-		public bool ContainsKey(string key) {
-			return values.ContainsKey(key);
 		}
 
 		/// The object in text; null (and an error logged) for bad JSON or a non-object.
@@ -59,7 +53,6 @@ namespace Boomlagoon.JSON {
 
 	/// One JSON value of any type; Str, Number, Boolean, Obj and Array read it as that type.
 	public class JSONValue {
-		public JSONValueType Type { get; private set; }
 		public string Str { get; private set; }
 		public double Number { get; private set; }
 		public int Int { get { return (int)Number; } }
@@ -67,20 +60,20 @@ namespace Boomlagoon.JSON {
 		public JSONObject Obj { get; private set; }
 		public JSONArray Array { get; private set; }
 
-		public static implicit operator JSONValue(string s) { return new JSONValue { Type = JSONValueType.String, Str = s }; }
-		public static implicit operator JSONValue(double d) { return new JSONValue { Type = JSONValueType.Number, Number = d }; }
+		public static implicit operator JSONValue(string s) { return new JSONValue { Str = s }; }
+		public static implicit operator JSONValue(double d) { return new JSONValue { Number = d }; }
 		public static implicit operator JSONValue(int i) { return (double)i; }
-		public static implicit operator JSONValue(bool b) { return new JSONValue { Type = JSONValueType.Boolean, Boolean = b }; }
+		public static implicit operator JSONValue(bool b) { return new JSONValue { Boolean = b }; }
 
 		internal static JSONValue From(JsonElement e) {
 			switch (e.ValueKind) {
-				case JsonValueKind.Object: return new JSONValue { Type = JSONValueType.Object, Obj = JSONObject.From(e) };
-				case JsonValueKind.Array: return new JSONValue { Type = JSONValueType.Array, Array = new JSONArray(e.EnumerateArray().Select(From).ToList()) };
+				case JsonValueKind.Object: return new JSONValue { Obj = JSONObject.From(e) };
+				case JsonValueKind.Array: return new JSONValue { Array = new JSONArray(e.EnumerateArray().Select(From).ToList()) };
 				case JsonValueKind.String: return e.GetString();
 				case JsonValueKind.Number: return e.GetDouble();
 				case JsonValueKind.True: return true;
 				case JsonValueKind.False: return false;
-				default: return new JSONValue { Type = JSONValueType.Null };
+				default: return new JSONValue();
 			}
 		}
 	}

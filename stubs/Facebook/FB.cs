@@ -30,7 +30,6 @@ namespace Facebook.Unity {
 	/// The signed-in user's token.
 	public class AccessToken {
 		public static AccessToken CurrentAccessToken { get; internal set; }
-		public string UserId { get; internal set; }
 		public IEnumerable<string> Permissions { get; internal set; }
 	}
 
@@ -85,7 +84,7 @@ namespace Facebook.Unity {
 			} else {
 				AccessToken old = AccessToken.CurrentAccessToken;
 				List<string> granted = (old != null ? old.Permissions : Enumerable.Empty<string>()).Union(permissions).ToList();
-				AccessToken.CurrentAccessToken = new AccessToken { UserId = LocalUserId, Permissions = granted };
+				AccessToken.CurrentAccessToken = new AccessToken { Permissions = granted };
 				result.ResultDictionary = new Dictionary<string, object> { { "user_id", LocalUserId } };
 			}
 			callback?.Invoke(result);

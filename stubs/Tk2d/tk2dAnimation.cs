@@ -24,8 +24,6 @@ public class tk2dAnimatedSprite : tk2dSprite {
 	float clipTime;
 
 	public bool Playing { get { return current != null; } }
-	/// The frame shown of the clip playing (or last played).
-	public int CurrentFrame { get; private set; }
 
 	public int GetClipIdByName(string name) {
 		return Array.FindIndex(clips, c => c.name == name);
@@ -39,7 +37,6 @@ public class tk2dAnimatedSprite : tk2dSprite {
 	public void Play(tk2dSpriteAnimationClip clip, float clipStartTime) {
 		current = clip;
 		clipTime = clipStartTime;
-		CurrentFrame = 0;
 	}
 
 	public void Play(int id) {
@@ -59,13 +56,7 @@ public class tk2dAnimatedSprite : tk2dSprite {
 			return;
 		}
 		clipTime += Time.deltaTime;
-		int frame = (int)(clipTime * current.fps);
-		if (current.wrapMode == tk2dSpriteAnimationClip.WrapMode.Loop) {
-			CurrentFrame = frame % current.frameCount;
-		} else if (frame < current.frameCount) {
-			CurrentFrame = frame;
-		} else {
-			CurrentFrame = current.frameCount - 1;
+		if (current.wrapMode == tk2dSpriteAnimationClip.WrapMode.Once && clipTime >= current.Duration) {
 			int clipId = GetClipIdByName(current.name);
 			current = null;
 			animationCompleteDelegate?.Invoke(this, clipId);

@@ -33,13 +33,6 @@ namespace UnityEngine {
 			Transform t = transform;
 			return new Ray(t.position + t.rotation * o, t.rotation * d);
 		}
-		public Vector3 WorldToScreenPoint(Vector3 w) {
-			Transform t = transform;
-			Rect r = pixelRect;
-			Vector3 l = Quaternion.Inverse(t.rotation) * (w - t.position);
-			float h = HalfHeight(l.z);
-			return new Vector3(r.x + (l.x / (h * aspect) + 1f) / 2f * r.width, r.y + (l.y / h + 1f) / 2f * r.height, l.z);
-		}
 	}
 
 	public class Renderer : Component {
@@ -196,7 +189,6 @@ namespace UnityEngine {
 			this.height = height;
 			px = new Color[width * height];
 		}
-		public void SetPixel(int x, int y, Color c) => px[y * width + x] = c;
 		// An RGBA PNG of the pixels, top row first (row 0 of the texture is its bottom).
 		public byte[] EncodeToPNG() {
 			MemoryStream raw = new MemoryStream(), z = new MemoryStream(), png = new MemoryStream();

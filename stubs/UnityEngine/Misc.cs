@@ -1,9 +1,6 @@
 // Stand-in for the Unity engine's services (the engine is not here): Time, Debug, PlayerPrefs, WWW, WWWForm, Application, Screen, SystemInfo, GUILayout, SceneManager.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
-using System.Net;
 using System.Text;
 
 namespace UnityEngine {
@@ -46,27 +43,9 @@ namespace UnityEngine {
 	}
 
 	public class WWWForm {
-		List<(string name, byte[] data, string file, string mime)> parts = new List<(string, byte[], string, string)>();
-		const string boundary = "form-boundary-7MA4YWxk";
-		public void AddField(string fieldName, string value) => parts.Add((fieldName, Encoding.UTF8.GetBytes(value), null, null));
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null, string mimeType = null) =>
-			parts.Add((fieldName, contents, fileName ?? fieldName + ".dat", mimeType ?? "application/octet-stream"));
-		bool Multipart => parts.Any(p => p.file != null);
-		// The encoded body: url-encoded fields, or multipart when a file is attached.
-		public byte[] data {
-			get {
-				if (!Multipart) return Encoding.UTF8.GetBytes(string.Join("&", parts.Select(p => WebUtility.UrlEncode(p.name) + "=" + WebUtility.UrlEncode(Encoding.UTF8.GetString(p.data)))));
-				MemoryStream m = new MemoryStream();
-				foreach (var p in parts) {
-					string head = "--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + p.name + "\"" + (p.file == null ? "" : "; filename=\"" + p.file + "\"\r\nContent-Type: " + p.mime) + "\r\n\r\n";
-					m.Write(Encoding.UTF8.GetBytes(head));
-					m.Write(p.data);
-					m.Write(Encoding.UTF8.GetBytes("\r\n"));
-				}
-				m.Write(Encoding.UTF8.GetBytes("--" + boundary + "--\r\n"));
-				return m.ToArray();
-			}
-		}
+		List<(string name, byte[] data, string file)> parts = new List<(string, byte[], string)>();
+		public void AddField(string fieldName, string value) => parts.Add((fieldName, Encoding.UTF8.GetBytes(value), null));
+		public void AddBinaryData(string fieldName, byte[] contents, string fileName = null) => parts.Add((fieldName, contents, fileName));
 	}
 
 	public static class Application {
