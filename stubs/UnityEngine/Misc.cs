@@ -21,13 +21,11 @@ namespace UnityEngine {
 		public static void LogError(object message, Object context = null) => Console.Error.WriteLine("Error: " + message);
 	}
 
-	// Kept in memory for the run.
+	// Strings kept in memory for the run.
 	public static class PlayerPrefs {
-		static Dictionary<string, object> prefs = new Dictionary<string, object>();
-		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-		public static int GetInt(string key, int defaultValue = 0) => prefs.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
+		static Dictionary<string, string> prefs = new Dictionary<string, string>();
+		public static string GetString(string key, string defaultValue = "") => prefs.TryGetValue(key, out string v) ? v : defaultValue;
 		public static void SetString(string key, string value) => prefs[key] = value;
-		public static void SetInt(string key, int value) => prefs[key] = value;
 		public static bool HasKey(string key) => prefs.ContainsKey(key);
 		public static void DeleteKey(string key) => prefs.Remove(key);
 		public static void DeleteAll() => prefs.Clear();
@@ -37,7 +35,6 @@ namespace UnityEngine {
 	// No network here: every request is done at once and fails.
 	public class WWW {
 		public WWW(string url, WWWForm form = null) { error = "No network to reach " + url; }
-		public bool isDone => true;
 		public string error { get; }
 		public Texture2D texture => new Texture2D(8, 8);
 	}
