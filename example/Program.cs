@@ -35,7 +35,7 @@ static class Program {
 		Host.Frame(dt);
 		Console.WriteLine("Stage menu: " + Object.FindObjectsOfType(typeof(UIToggle)).Length + " page dots, page " + Object.FindObjectsOfType(typeof(UISnapPageContents)).Cast<UISnapPageContents>().First().Page + " shown");
 		foreach (UIStageButton b in Object.FindObjectsOfType(typeof(UIStageButton)).Cast<UIStageButton>().OrderBy(b => b.name)) {
-			Console.WriteLine("Stage button " + b.name + ": " + (b.IsLocked ? "locked" : "open") + (b.highlightObject.activeSelf ? ", highlighted" : ""));
+			Console.WriteLine("Stage button " + b.name + ": " + (b.lockObject.activeSelf ? "locked" : "open") + (b.highlightObject.activeSelf ? ", highlighted" : ""));
 		}
 		Console.WriteLine("Pressing " + firstButton.name);
 		Singleton<StageMenuManager>.Instance.StageButtonPressed(firstButton);
@@ -156,6 +156,7 @@ static class Program {
 		}
 		Obj("other", beamGO.transform);
 		Transform middle = beamGO.transform.Find("middle");
+		middle.Find("Flare").gameObject.AddComponent<FlareBrightnessNoise>();
 		Obj("sparks", middle).AddComponent<ParticleSystem>();
 		Obj("sideSparks", middle).AddComponent<ParticleSystem>();
 		EnergyBeam beam = beamGO.AddComponent<EnergyBeam>();

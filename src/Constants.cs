@@ -1,6 +1,8 @@
 using UnityEngine;
 
+/// <summary>
 /// Game-wide settings: magic colours, UI layers and the minimum screen aspect.
+/// </summary>
 public class Constants : SingletonPersistent<Constants> {
 	// One colour per MagicColor, in the enum's order.
 	public Color[] magicColors = {

@@ -52,8 +52,9 @@ public class EnergyBall : MonoBehaviourBase {
 	}
 
 	public void SetActive(bool active) {
-		// An expired ball cannot be re-shown this way; Activate must give it new time first.
-		if (fadeTimer <= 0f) {
+		// An expired ball cannot be re-shown this way (Activate must give it new time first); a
+		// permanent one runs on at 0 and can.
+		if (fadeTimer <= 0f && !isPermanent) {
 			active = false;
 		}
 		gameObject.SetActive(active);

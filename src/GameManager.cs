@@ -1,6 +1,8 @@
 using UnityEngine;
 
+/// <summary>
 /// Scene manager: frame rate target and one parent object for everything spawned at run time.
+/// </summary>
 public class GameManager : Singleton<GameManager> {
 	public int targetFrameRate = 60;
 

@@ -1,7 +1,9 @@
 using Boomlagoon.JSON;
 using UnityEngine;
 
+/// <summary>
 /// Reads values of a stage's JSON and keeps the level being played.
+/// </summary>
 public class LevelData : SingletonPersistent<LevelData> {
 	private JSONObject level;
 	private int levelIndex = -1;
@@ -23,7 +25,9 @@ public class LevelData : SingletonPersistent<LevelData> {
 		return value;
 	}
 
+	/// <summary>
 	/// The level object at levelIndex, or null when missing or not an object.
+	/// </summary>
 	private static JSONObject GetLevel(JSONObject stage, int levelIndex) {
 		JSONValue levels = stage != null ? stage["levels"] : null;
 		if (levels == null || levels.Array == null || levelIndex < 0 || levelIndex >= levels.Array.Length) {

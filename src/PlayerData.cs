@@ -1,7 +1,9 @@
 using System;
 using UnityEngine;
 
+/// <summary>
 /// The player's saved menu state and age, loaded on Awake.
+/// </summary>
 public class PlayerData : SingletonPersistent<PlayerData> {
 	[Serializable]
 	public class PlayerSavedData : SavedData {

@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
+/// <summary>
 /// Star progress per stage and level, kept in one SavedData under saveKey.
+/// </summary>
 public class SaveManager : SingletonPersistent<SaveManager> {
 	[Serializable]
 	public class StageEssentials {
@@ -40,7 +42,9 @@ public class SaveManager : SingletonPersistent<SaveManager> {
 		}
 	}
 
+	/// <summary>
 	/// Loads the saved progress, then runs the calls queued before it.
+	/// </summary>
 	private void Load() {
 		progress = new SavedProgress();
 		progress.LoadPlayerPref(saveKey);
@@ -71,6 +75,9 @@ public class SaveManager : SingletonPersistent<SaveManager> {
 	}
 
 	public void SetLevelStars(int stageIndex, int levelIndex, SavedLevelStars levelStars) {
+		if (stageIndex < 0) {
+			return;
+		}
 		List<List<int>> stars = Progress.stars;
 		while (stars.Count <= stageIndex) {
 			stars.Add(new List<int>());
@@ -82,7 +89,9 @@ public class SaveManager : SingletonPersistent<SaveManager> {
 		progress.SavePlayerPref(saveKey);
 	}
 
+	/// <summary>
 	/// A level is passed when it has a star; false for an index out of range.
+	/// </summary>
 	public bool IsLevelPassed(int stageIndex, int levelIndex) {
 		return GetLevelStars(stageIndex, levelIndex).StarsEarned > 0;
 	}

@@ -2,7 +2,9 @@ using System;
 using Newtonsoft.Json;
 using UnityEngine;
 
+/// <summary>
 /// Saved state: the public fields as JSON text, kept in PlayerPrefs under a key.
+/// </summary>
 [Serializable]
 public class SavedData {
 	// Replace, so lists and dictionaries read from text are not appended to the old ones.
@@ -19,7 +21,9 @@ public class SavedData {
 		JsonConvert.PopulateObject(text, this, settings);
 	}
 
+	/// <summary>
 	/// Sets every field back to the value a new object has.
+	/// </summary>
 	public virtual void Clear() {
 		SetFromJSONString(JsonConvert.SerializeObject(Activator.CreateInstance(GetType())));
 	}
@@ -42,7 +46,9 @@ public class SavedData {
 		Clear();
 	}
 
+	/// <summary>
 	/// Clears the fields and deletes the stored copy.
+	/// </summary>
 	public void ClearComplete() {
 		ClearJSON();
 		if (playerPrefKey != null) {

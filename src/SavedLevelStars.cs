@@ -1,4 +1,6 @@
+/// <summary>
 /// Stars of one level: the three low bits are the three stars.
+/// </summary>
 public class SavedLevelStars {
 	public int bits;
 

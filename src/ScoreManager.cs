@@ -1,4 +1,6 @@
+/// <summary>
 /// Shows the player's gem count.
+/// </summary>
 public class ScoreManager : Singleton<ScoreManager> {
 	public string gemCurrency = "gems";
 

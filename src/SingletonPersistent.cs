@@ -1,6 +1,8 @@
 using UnityEngine;
 
+/// <summary>
 /// Singleton kept across scene loads; made on a new object when the scene has none.
+/// </summary>
 public class SingletonPersistent<T> : MonoBehaviourBase where T : MonoBehaviourBase {
 	protected static T instance;
 

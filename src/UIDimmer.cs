@@ -1,12 +1,16 @@
 using UnityEngine;
 
+/// <summary>
 /// Screen dimmer: shows or hides its panel, fading over fadeDuration (unscaled time) when animated.
+/// </summary>
 public class UIDimmer : Singleton<UIDimmer> {
 	public GameObject panel;
 	public float fadeDuration = 0.3f;
 	public float maxAlpha = 0.7f;
 
+	/// <summary>
 	/// Raised when the dimmer becomes fully shown.
+	/// </summary>
 	public event System.Action OnActivated;
 
 	private bool isActive;

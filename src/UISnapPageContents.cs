@@ -1,6 +1,8 @@
 using UnityEngine;
 
+/// <summary>
 /// On a scroll view: the page shown is read from and set by its position, one pageWidth a page.
+/// </summary>
 public class UISnapPageContents : MonoBehaviourBase {
 	public UIGrid grid;
 	public float pageWidth = 1024f;

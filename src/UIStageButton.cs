@@ -1,6 +1,8 @@
 using UnityEngine;
 
+/// <summary>
 /// A stage chooser button: its stage file, and a lock until enough stars are earned in all stages.
+/// </summary>
 public class UIStageButton : MonoBehaviourBase {
 	public TextAsset stageFile;
 	public GameObject highlightObject;
@@ -8,8 +10,6 @@ public class UIStageButton : MonoBehaviourBase {
 
 	public bool DoHighlight { get; set; }
 	public int LockStarsEarned { get; set; }
-
-	public bool IsLocked { get; private set; }
 
 	public void UpdateButton() {
 		SaveManager saveManager = SingletonPersistent<SaveManager>.Instance;
@@ -19,13 +19,12 @@ public class UIStageButton : MonoBehaviourBase {
 				stars += saveManager.GetLevelStars(stage, level).StarsEarned;
 			}
 		}
-		IsLocked = stars < LockStarsEarned;
 
 		if (highlightObject != null) {
 			highlightObject.SetActive(DoHighlight);
 		}
 		if (lockObject != null) {
-			lockObject.SetActive(IsLocked);
+			lockObject.SetActive(stars < LockStarsEarned);
 		}
 	}
 }

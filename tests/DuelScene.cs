@@ -120,13 +120,14 @@ public static class DuelScene {
 		return beam;
 	}
 
-	/// A whole Fight scene: managers, two duelists (10 units apart each side), the fight manager and the beam.
+	/// A whole Fight scene in the example's order: managers, two duelists (10 units apart each side), the beam and the fight manager.
 	public static MagicFightManager Fight(bool leftPlayer, bool rightPlayer, int leftGems, int rightGems) {
 		Managers();
 		DuelCharacter left = Character(FightSide.Left, -10f, leftPlayer, leftGems);
 		DuelCharacter right = Character(FightSide.Right, 10f, rightPlayer, rightGems);
+		EnergyBeam beam = Beam(left.character, right.character, false);
 		MagicFightManager fight = Obj("FightManager").AddComponent<MagicFightManager>();
-		fight.energyBeam = Beam(left.character, right.character, false);
+		fight.energyBeam = beam;
 		return fight;
 	}
 

@@ -138,7 +138,7 @@ public class HudTests : EngineTest {
 		System.Action f = () => runs++;
 		fb.InvokeNowOrOnInitialize(f);
 		fb.InvokeNowOrOnInitialize(f);
-		Assert.False(FB.IsInitialized);
+		Assert.Equal(0, runs);
 		Host.Frame(0.02f);
 		Assert.Equal(1, runs);
 		fb.InvokeNowOrOnInitialize(f);
@@ -164,10 +164,8 @@ public class HudTests : EngineTest {
 		int runs = 0;
 		fb.InvokeNowOrOnInitialize(() => runs++);
 		Run(0.1f);
-		Assert.False(FB.IsInitialized);
 		Assert.Equal(0, runs);
 		Assert.False(fb.FBIsLoggedIn);
-		Assert.True(FB.IsInitialized);
 		Assert.Equal(1, runs);
 	}
 

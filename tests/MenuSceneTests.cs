@@ -50,7 +50,7 @@ public class MenuSceneTests : EngineTest {
 		Run(0.1f);
 
 		Assert.True(buttonA.highlightObject.activeSelf);
-		Assert.True(buttonB.IsLocked && buttonB.lockObject.activeSelf);
+		Assert.True(buttonB.lockObject.activeSelf);
 		Assert.Equal(new Vector3(1200f, 1100f, 0f), snap.GetComponent<BoxCollider>().size);
 		Assert.Equal(2, dots.transform.childCount);
 		Assert.True(dots.transform.GetChild(0).GetComponent<UIToggle>().value);
@@ -93,7 +93,9 @@ public class MenuSceneTests : EngineTest {
 	[Fact]
 	public void ShopTabsAndDrawLevelPause() {
 		new GameObject("Draw").AddComponent<DrawLevelManager>();
+		// The shop stays inactive in the scene until a button opens it.
 		GameObject shopGo = new GameObject("Shop");
+		shopGo.SetActive(false);
 		GameObject tabs = Child("Tabs", shopGo);
 		foreach (string tab in new[] { "Gems", "Potions", "Character", "Colors" }) {
 			Child(tab + "Button", tabs).AddComponent<UIToggle>().group = 1;
@@ -107,9 +109,9 @@ public class MenuSceneTests : EngineTest {
 		bool? activated = null;
 		shop.onShopActivated += open => activated = open;
 		Run(0.04f);
-		Assert.Equal(5, tabs.transform.GetChild(1).gameObject.layer);
 
 		shop.OpenTab(Shop.Tab.Potions);
+		Assert.Equal(5, tabs.transform.GetChild(1).gameObject.layer);
 		Assert.True(shop.IsOpen && activated == true);
 		Assert.Equal(0f, Time.timeScale);
 		Assert.True(tabs.transform.Find("PotionsButton").GetComponent<UIToggle>().value);

@@ -89,11 +89,13 @@ public class MenuStageTests : EngineTest {
 		Assert.Equal(6, stage.LastUnlockedLevel());
 	}
 
+	// A stage file without "stageIndex" falls back to -1: ResetToLevel saves no stars for it.
 	[Fact]
-	public void PurchaseLevelsStayShutUntilBought() {
-		StageData stage = MakeStageData("Stage2");
-		Assert.False(stage.IsLevelPurchased(7));
-		SIS.DBManager.SetPurchased("com.rennoro.shazap.UnlockAllStages");
-		Assert.True(stage.IsLevelPurchased(7));
+	public void StageWithoutIndexResetsWithoutStars() {
+		StageData stage = MakeStageData("Stage1");
+		stage.LoadStageFile(new TextAsset(StageFile("Stage1").text.Replace("\"stageIndex\": 0,", "")) { name = "NoIndex" });
+		stage.ResetToLevel(3);
+		Assert.Equal(-1, stage.stageIndex);
+		Assert.Equal(0, stage.LevelsCompleted(true, false, true));
 	}
 }

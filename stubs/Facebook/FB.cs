@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 
 namespace Facebook.Unity {
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, POST }
 	public delegate void InitDelegate();
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
 
@@ -47,24 +47,22 @@ namespace Facebook.Unity {
 	}
 
 	public static class FB {
-		public const string LocalUserId = "10001";
+		const string LocalUserId = "10001";
 		/// Host side: the local user's name.
 		public static string LocalUserName = "Local Player";
-		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
-		static int photoCount;
+		static bool initialized;
 
 		static FB() {
 			Host.OnReset += () => {
-				IsInitialized = false;
+				initialized = false;
 				AccessToken.CurrentAccessToken = null;
 				LocalUserName = "Local Player";
-				photoCount = 0;
 			};
 		}
 
 		public static void Init(InitDelegate onInitComplete) {
-			IsInitialized = true;
+			initialized = true;
 			onInitComplete?.Invoke();
 		}
 
@@ -79,7 +77,7 @@ namespace Facebook.Unity {
 		/// Signs the local user in, adding the permissions to those already granted.
 		static void LogIn(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
 			Result result = new Result();
-			if (!IsInitialized) {
+			if (!initialized) {
 				result.Error = "FB.Init has not been called";
 			} else {
 				AccessToken old = AccessToken.CurrentAccessToken;
@@ -94,36 +92,23 @@ namespace Facebook.Unity {
 			AccessToken.CurrentAccessToken = null;
 		}
 
-		/// Answers "me?fields=..." (id, name, first_name), "me/picture?redirect=false" (GET) and "me/photos" (POST, needs publish_actions) for the signed-in user.
+		/// Answers the signed-in user's profile ("me?..."), picture address ("me/picture?...") and photo post ("me/photos", needs publish_actions).
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, WWWForm formData = null) {
 			Result result = new Result();
-			string[] parts = query.TrimStart('/').Split('?');
-			string path = parts[0];
-			Dictionary<string, string> args = parts.Length > 1 ? parts[1].Split('&').Select(a => a.Split('=')).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "") : new Dictionary<string, string>();
+			string path = query.TrimStart('/').Split('?')[0];
 			AccessToken token = AccessToken.CurrentAccessToken;
-			if (!IsInitialized || token == null) {
+			if (token == null) {
 				result.Error = "No user is signed in";
 			} else if (path == "me" && method == HttpMethod.GET) {
-				Dictionary<string, string> user = new Dictionary<string, string> { { "id", LocalUserId }, { "name", LocalUserName }, { "first_name", LocalUserName.Split(' ')[0] } };
-				result.ResultDictionary = new Dictionary<string, object>();
-				foreach (string field in (args.GetValueOrDefault("fields") ?? "id,name").Split(',')) {
-					string v;
-					if (!user.TryGetValue(field, out v)) {
-						result.Error = "Unknown field " + field;
-						result.ResultDictionary = null;
-						break;
-					}
-					result.ResultDictionary[field] = v;
-				}
-			} else if (path == "me/picture" && method == HttpMethod.GET && args.GetValueOrDefault("redirect") == "false") {
+				result.ResultDictionary = new Dictionary<string, object> { { "id", LocalUserId }, { "name", LocalUserName }, { "first_name", LocalUserName.Split(' ')[0] } };
+			} else if (path == "me/picture" && method == HttpMethod.GET) {
 				result.ResultDictionary = new Dictionary<string, object> {
 					{ "data", new Dictionary<string, object> { { "url", "file:///local-user/" + LocalUserId + "/picture.png" } } } };
 			} else if (path == "me/photos" && method == HttpMethod.POST) {
 				if (!token.Permissions.Contains("publish_actions")) {
 					result.Error = "publish_actions permission is needed";
 				} else {
-					photoCount++;
-					result.ResultDictionary = new Dictionary<string, object> { { "id", LocalUserId + "_" + photoCount } };
+					result.ResultDictionary = new Dictionary<string, object> { { "id", LocalUserId } };
 				}
 			} else {
 				result.Error = "Unknown query " + method + " " + query;

@@ -64,12 +64,6 @@ namespace UnityEngine {
 		public Color[] colors = new Color[0];
 		public Vector2[] uv = new Vector2[0];
 		public int[] triangles = new int[0];
-		public void Clear() {
-			vertices = new Vector3[0];
-			colors = new Color[0];
-			uv = new Vector2[0];
-			triangles = new int[0];
-		}
 	}
 
 	public class Shader : Object {
@@ -95,7 +89,7 @@ namespace UnityEngine {
 
 	public class Light : Behaviour {
 		public Color color = Color.white;
-		public float intensity = 1f, range = 10f;
+		public float intensity = 1f;
 	}
 
 	public class LensFlare : Behaviour {
@@ -134,7 +128,6 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		public Collider collider;
-		public Vector3 point;
 		public float distance;
 		public Transform transform => collider.transform;
 	}
@@ -166,7 +159,7 @@ namespace UnityEngine {
 				}
 				if (t0 <= t1 && (!any || t0 < hit.distance)) {
 					any = true;
-					hit = new RaycastHit { collider = b, distance = t0, point = ray.GetPoint(t0) };
+					hit = new RaycastHit { collider = b, distance = t0 };
 				}
 			}
 			return any;

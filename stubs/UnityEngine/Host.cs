@@ -39,9 +39,9 @@ namespace UnityEngine {
 				Each(all, b => { if (!b.started) { b.started = true; Call(b, "Start"); } });
 				while (fixedTime + Time.fixedDeltaTime <= Time.now + 1e-6) {
 					fixedTime += Time.fixedDeltaTime;
-					Each(all, b => Call(b, "FixedUpdate"));
+					Each(all, b => Call(b, "FixedUpdate"), true);
 				}
-				Each(all, b => Call(b, "Update"));
+				Each(all, b => Call(b, "Update"), true);
 				foreach (Coroutine c in routines.ToArray())
 					if (!c.done && c.frame != Time.frameCount && (c.waitFor != null ? c.waitFor.done : Time.now >= c.until - 1e-5)) Step(c);
 				routines.RemoveAll(c => c.done);
@@ -52,7 +52,7 @@ namespace UnityEngine {
 					if (v.who) v.m.Invoke(v.who, BindingFlags.DoNotWrapExceptions, null, null, null);
 				}
 				GUILayout.Labels = new List<string>();
-				Each(all, b => Call(b, "OnGUI"));
+				Each(all, b => Call(b, "OnGUI"), true);
 			} finally {
 				inFrame = false;
 			}
@@ -100,16 +100,17 @@ namespace UnityEngine {
 			else Debug.LogError("Scene '" + name + "' couldn't be loaded: it was not registered");
 		}
 
-		static void Each(List<MonoBehaviour> all, Action<MonoBehaviour> f) {
-			foreach (MonoBehaviour b in all) if (!b.dead && b.en && b.go.Runs) f(b);
+		// The scripts that run; with started, only those whose Start has run: none gets an update before its Start.
+		static void Each(List<MonoBehaviour> all, Action<MonoBehaviour> f, bool started = false) {
+			foreach (MonoBehaviour b in all) if (!b.dead && b.en && b.go.Runs && (b.started || !started)) f(b);
 		}
 
 		internal static GameObject GO(Object o) => o as GameObject ?? (o as Component)?.go;
 
-		// Live objects of a type in the scene: components of active objects, GameObjects, Materials.
-		internal static IEnumerable<Object> Find(Type t) {
+		// Live objects of a type in the scene: components of active (or, when asked, inactive) objects, GameObjects, Materials.
+		internal static IEnumerable<Object> Find(Type t, bool inactive = false) {
 			if (typeof(Material).IsAssignableFrom(t)) return materials.Where(t.IsInstanceOfType).ToList();
-			return objects.Where(g => g.Runs).SelectMany(g => g.comps.Cast<Object>().Prepend(g)).Where(o => !o.dead && t.IsInstanceOfType(o)).ToList();
+			return objects.Where(g => g.Runs || inactive && !g.transform.root.gameObject.asset).SelectMany(g => g.comps.Cast<Object>().Prepend(g)).Where(o => !o.dead && t.IsInstanceOfType(o)).ToList();
 		}
 
 		// The message's method: the first found by name from the runtime type down its bases, private ones too.

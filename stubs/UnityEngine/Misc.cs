@@ -32,10 +32,9 @@ namespace UnityEngine {
 		public static void Save() { }
 	}
 
-	// No network here: every request is done at once and fails.
+	// No network here: every request is done at once with a blank texture.
 	public class WWW {
-		public WWW(string url, WWWForm form = null) { error = "No network to reach " + url; }
-		public string error { get; }
+		public WWW(string url) { }
 		public Texture2D texture => new Texture2D(8, 8);
 	}
 

@@ -16,9 +16,8 @@ namespace UnityEngine {
 		public static implicit operator bool(Object o) => !Null(o);
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public static void Destroy(Object o) => Host.Destroy(o, 0f);
-		public static void Destroy(Object o, float t) => Host.Destroy(o, t);
 		public static void DontDestroyOnLoad(Object o) => Host.GO(o).transform.root.gameObject.keep = true;
-		public static Object[] FindObjectsOfType(Type t) => Host.Find(t).ToArray();
+		public static Object[] FindObjectsOfType(Type t, bool includeInactive = false) => Host.Find(t, includeInactive).ToArray();
 		public static T[] FindObjectsOfType<T>() where T : Object => Host.Find(typeof(T)).Cast<T>().ToArray();
 		public static T Instantiate<T>(T original) where T : Object => Host.Clone(original, null, Quaternion.identity);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => Host.Clone(original, position, rotation);
@@ -30,7 +29,6 @@ namespace UnityEngine {
 		public int layer;
 		public string tag = "Untagged";
 		public Transform transform { get; }
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) {
 			this.name = name;
 			transform = new Transform { go = this };
@@ -51,15 +49,15 @@ namespace UnityEngine {
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
 		public Component GetComponent(Type t) => comps.Find(c => !c.dead && t.IsInstanceOfType(c));
 		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>().FirstOrDefault();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+		public T[] GetComponentsInChildren<T>() {
 			List<T> l = new List<T>();
-			Collect(l, includeInactive);
+			Collect(l);
 			return l.ToArray();
 		}
-		void Collect<T>(List<T> l, bool all) {
-			if (!all && !activeInHierarchy) return;
+		void Collect<T>(List<T> l) {
+			if (!activeInHierarchy) return;
 			foreach (Component c in comps) if (c is T x && !c.dead) l.Add(x);
-			foreach (Transform k in transform.kids) k.gameObject.Collect(l, all);
+			foreach (Transform k in transform.kids) k.gameObject.Collect(l);
 		}
 	}
 
@@ -71,7 +69,7 @@ namespace UnityEngine {
 		public T GetComponent<T>() => go.GetComponent<T>();
 		public Component GetComponent(Type t) => go.GetComponent(t);
 		public T GetComponentInChildren<T>() => go.GetComponentInChildren<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => go.GetComponentsInChildren<T>(includeInactive);
+		public T[] GetComponentsInChildren<T>() => go.GetComponentsInChildren<T>();
 	}
 
 	public class Behaviour : Component {
@@ -90,7 +88,7 @@ namespace UnityEngine {
 		public void Invoke(string methodName, float time) => Host.AddInvoke(this, methodName, time);
 	}
 
-	public class Transform : Component, IEnumerable {
+	public class Transform : Component {
 		internal Transform par;
 		internal List<Transform> kids = new List<Transform>();
 		public Vector3 localPosition { get; set; }
@@ -140,7 +138,6 @@ namespace UnityEngine {
 			foreach (string part in n.Split('/')) if ((t = t.kids.Find(k => k.name == part)) == null) return null;
 			return t;
 		}
-		public IEnumerator GetEnumerator() => kids.ToArray().GetEnumerator();
 	}
 
 	public class YieldInstruction { }
