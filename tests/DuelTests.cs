@@ -47,7 +47,7 @@ public class DuelTests : EngineTest {
 		Assert.Equal("Win", aiDone());
 	}
 
-	// Job 7: the beam between two characters: meshes, block orb, critical strike, sparks burst, speed, lights, toggles.
+	// Job 7: the beam between two characters: meshes, block orb (stacked, permanent through the toggles), critical strike, sparks burst, speed, lights, toggles.
 	[Fact]
 	public void EnergyBeam_On_BuildsMeshes_BlocksMarksBurstsLightsAndToggles() {
 		Managers();
@@ -78,7 +78,10 @@ public class DuelTests : EngineTest {
 		Run(0.3f);
 		Assert.True(beam.BlockEnabled);
 		Assert.Equal(0f, sparks.emission.rate.constantMax);
-		Run(0.3f);
+		beam.BlockActivate(0.5f, Color.green);
+		Run(0.6f);
+		Assert.True(beam.BlockEnabled);
+		Run(0.2f);
 		Assert.False(beam.BlockEnabled);
 		beam.BlockPermanent(Color.green);
 		Run(1.5f);
@@ -90,6 +93,7 @@ public class DuelTests : EngineTest {
 			middleOn[i] = beam.Middle.gameObject.activeSelf;
 		}
 		Assert.Equal(new[] { true, true, false, false, false, false, true }, middleOn);
+		Assert.Single(Object.FindObjectsOfType(typeof(EnergyBall)));
 		Assert.True(other.Find("LeftCoreMesh").gameObject.activeSelf);
 	}
 

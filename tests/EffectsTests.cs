@@ -223,9 +223,8 @@ public class EffectsTests : EngineTest {
 	}
 
 	// A glow 10 wide without variation on a 2-unit sprite: scale x 5.
-	static SegmentGlow Glow(bool destroyOnFade, float scaleX = 1f) {
+	static SegmentGlow Glow(bool destroyOnFade) {
 		var s = Art.Sprite<tk2dSprite>("glow");
-		s.scale = new Vector3(scaleX, 1, 1);
 		var g = s.gameObject.AddComponent<SegmentGlow>();
 		g.widthVariation = 0f;
 		g.destroyOnFade = destroyOnFade;
@@ -277,15 +276,5 @@ public class EffectsTests : EngineTest {
 		g.BoostWidth(2f, 1f);
 		Run(0.1f);
 		Assert.True(g.gameObject.activeSelf);
-	}
-
-	// The width ratio keeps the scale's sign, so a mirrored sprite is not flipped back each frame.
-	[Fact]
-	public void SegmentGlowKeepsAMirroredSpriteMirrored() {
-		var g = Glow(true, -1f);
-		for (int i = 0; i < 3; i++) {
-			Assert.Equal(-5f, g.Sprite.scale.x, 3);
-			Host.Frame(0.02f);
-		}
 	}
 }

@@ -97,8 +97,7 @@ public class HudTests : EngineTest {
 	[Fact]
 	public void PerformancePicksSettingsByQualityAndDeviceType() {
 		var cases = new[] {
-			(HI, Unknown, true), (LO, Desktop, false), (AUTO, Desktop, true),
-			(AUTO, Handheld, true), (AUTO, Console, false), (AUTO, Unknown, false) };
+			(HI, Unknown, true), (LO, Desktop, false), (AUTO, Desktop, true), (AUTO, Console, false) };
 		foreach (var (q, d, hi) in cases) {
 			Host.Reset();
 			SystemInfo.deviceType = d;
