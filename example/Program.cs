@@ -16,7 +16,7 @@ static class Program {
 		Host.Reset();
 		sprites = Host.NewPrefab("Sprites").AddComponent<tk2dSpriteCollectionData>();
 		sprites.spriteDefinitions = new[] { new tk2dSpriteDefinition { name = "FireCore", boundsSize = Vector3.one,
-			uvs = new[] { Vector2.zero, Vector2.right, Vector2.one, Vector2.up }, texelSize = new Vector2(0.1f, 0.1f) } };
+			uvs = new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one }, texelSize = new Vector2(0.1f, 0.1f) } };
 
 		// The persistent StageData, its stage file set before it wakes as a scene's inspector would; the other
 		// persistent managers (SaveManager, PlayerData, MusicManager, Constants, Performance, LevelData) make themselves on first use.

@@ -33,6 +33,8 @@ public class Fire : MonoBehaviourBase {
 		flameletPS = new MagicParticleSystem<FlameletParticle>(maxParticles);
 		flameletPS.data = this;
 		fireMesh = new FireMesh(this);
+		gameObject.AddComponent<MeshFilter>().sharedMesh = fireMesh.mesh;
+		gameObject.AddComponent<MeshRenderer>();
 	}
 
 	/// <summary>

@@ -38,7 +38,7 @@ public static class DuelScene {
 		Obj("GameManager").AddComponent<GameManager>();
 		Sprites = Obj("Sprites").AddComponent<tk2dSpriteCollectionData>();
 		Sprites.spriteDefinitions = new[] { "Gem", "Coin", "Heart", "FireCore" }.Select(n => new tk2dSpriteDefinition { name = n,
-			uvs = new[] { Vector2.zero, Vector2.right, Vector2.one, Vector2.up }, texelSize = new Vector2(0.1f, 0.1f), boundsSize = Vector3.one }).ToArray();
+			uvs = new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one }, texelSize = new Vector2(0.1f, 0.1f), boundsSize = Vector3.one }).ToArray();
 		Magic = Anim("MagicSprite", "FlameletC", "LifeLeafA", "ElectricB", "IceA", "IceShieldC");
 		MonoMagic = Anim("MonoMagicSprite", "QuickBeamA", "ExplodeLineA", "RevealA", "UnrevealA");
 

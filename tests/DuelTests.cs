@@ -163,21 +163,25 @@ public class DuelTests : EngineTest {
 		Assert.Equal(1, WithClip("UnrevealA"));
 	}
 
-	// Job 10: ShootFire's Fire travels to its target emitting its three systems, then removes itself.
+	// Job 10: ShootFire's Fire travels to its target emitting its three systems, its mesh drawing the trails, then removes itself.
 	[Fact]
 	public void ShootFire_FireTravelsEmitsAndRemovesItself() {
 		Managers();
 		Transform source = Obj("Source", null, -10f).transform, target = Obj("Target", null, 10f).transform;
 		Singleton<ShootMagicController>.Instance.ShootFire(source, target, 0.5f);
 		Fire fire = (Fire)Object.FindObjectsOfType(typeof(Fire))[0];
+		Mesh mesh = fire.GetComponent<MeshFilter>().sharedMesh;
 		Run(0.25f);
 		Assert.InRange(fire.transform.position.x, -2f, 2f);
 		Assert.True(fire.coreTrailPS.Count > 0 && fire.followTrailPS.Count > 0);
+		Assert.Equal(4 * (fire.coreTrailPS.Count + fire.followTrailPS.Count), mesh.vertices.Length);
+		Assert.Equal(Vector2.one, mesh.uv[3]);
 		Assert.True(Object.FindObjectsOfType(typeof(tk2dAnimatedSprite)).Length > 0);
 		Run(0.3f);
 		Assert.Equal(10f, fire.transform.position.x, 3);
 		Run(fire.lifespanMax + 0.1f);
 		Assert.True(fire == null);
+		Assert.Empty(mesh.vertices);
 		Assert.Empty(Object.FindObjectsOfType(typeof(tk2dAnimatedSprite)));
 	}
 }
