@@ -193,7 +193,7 @@ namespace Holoville.HOTween {
 			// Without AutoKill a finished tween stays at its end, ready for Restart.
 			HOTween.tweens.Remove(this);
 			killed = parms.autoKill;
-			parms.onComplete?.Invoke(new TweenEvent(this));
+			parms.onComplete?.Invoke(new TweenEvent());
 		}
 
 		void Apply(float t) {
@@ -231,10 +231,5 @@ namespace Holoville.HOTween {
 namespace Holoville.HOTween.Core {
 	/// What an OnComplete handler receives.
 	public class TweenEvent {
-		public readonly Holoville.HOTween.Tweener tween;
-
-		public TweenEvent(Holoville.HOTween.Tweener tween) {
-			this.tween = tween;
-		}
 	}
 }
