@@ -182,9 +182,7 @@ public class BonusEffects : MonoBehaviourBase {
 
 	IEnumerator ShockButton(Vector3[] targetPositions) {
 		for (int i = 0; i < electricArcCount; i++) {
-			// Index 0 is never chosen, so only the second and later positions get shock sprites. A
-			// single-element array makes Range(1,1) return 1 and fail on the index.
-			int buttonIndex = Random.Range(1, targetPositions.Length);
+			int buttonIndex = Random.Range(0, targetPositions.Length);
 			// Same slotted angle spread as the life rays, over electricArcCount arcs.
 			Quaternion rotateBy = Quaternion.Euler(0, 0, 360 * (i + Random.value) / electricArcCount);
 

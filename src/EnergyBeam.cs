@@ -486,7 +486,7 @@ public class EnergyBeam : MonoBehaviourBase {
 			Vector3 R = right.transform.position;
 			middleLight.transform.position = M + tail;
 			leftLight.transform.position = Vector3.Lerp(L, M, 0.1f) + tail;
-			rightLight.transform.position = Vector3.Lerp(R, M, 0.9f) + tail;
+			rightLight.transform.position = Vector3.Lerp(R, M, 0.1f) + tail;
 		}
 	}
 

@@ -46,6 +46,8 @@ public class ExpandRing : MonoBehaviourBase {
 	/// moment.
 	/// </summary>
 	void Complete(TweenEvent data) {
+		scaleTween.Kill();
+		colorTween.Kill();
 		GameManager.Destroy(gameObject);
 	}
 }

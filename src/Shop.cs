@@ -68,6 +68,11 @@ public class Shop : Singleton<Shop>
 
         // The object must be active before the tweens play, or they would not run.
         gameObject.SetActive(true);
+
+        if (closeEvent != null)
+        {
+            positionTween.RemoveOnFinished(closeEvent);
+        }
         
         isOpen = true;
 
@@ -175,6 +180,8 @@ public class Shop : Singleton<Shop>
     /// </summary>
     public void Close ()
     {
+        isOpen = false;
+
         if (positionTween != null)
         {
             positionTween.PlayReverse();

@@ -399,9 +399,9 @@ public class StageData : SingletonPersistent<StageData> {
 			
 			if (nextLevel != -1) {
 				CurrentLevelIndex = nextLevel;
-			}
 
-			return true;
+				return true;
+			}
 		}
 
 		return false;

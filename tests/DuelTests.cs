@@ -120,6 +120,10 @@ public class DuelTests : EngineTest {
 		fx.StartCoroutine(fx.ActivateElectric(Vector3.zero, new[] { Vector3.up, Vector3.down, Vector3.left }));
 		Run(0.4f);
 		Assert.Equal(3 + (int)fx.electricArcCount, WithClip("IceA") - magic);
+		magic = WithClip("IceA");
+		fx.StartCoroutine(fx.ActivateElectric(Vector3.zero, new[] { Vector3.up }));
+		Run(0.4f);
+		Assert.Equal(1 + (int)fx.electricArcCount, WithClip("IceA") - magic);
 
 		Run(1.2f);
 		ParticleSystem sparks = beam.Middle.Find("sparks").GetComponent<ParticleSystem>();
