@@ -431,7 +431,7 @@ public class EnergyBeam : MonoBehaviourBase {
 	void UpdateCriticalStrike() {
 		if (criticalStrikeActive)
 		{
-			criticalStrikeSprite.transform.position = this.GetCriticalSrikePosition();
+			criticalStrikeSprite.transform.position = this.GetCriticalStrikePosition();
 			criticalStrikeSprite.gameObject.SetActive(true);
 			// Pow with exponent 1 leaves the random value unchanged, giving a scale between 0.1
 			// and 1.1 times the base.
@@ -439,7 +439,7 @@ public class EnergyBeam : MonoBehaviourBase {
 		}
 	}
 	
-	public Vector3 GetCriticalSrikePosition() {
+	public Vector3 GetCriticalStrikePosition() {
 		// Clamped so the marker always stays on the beam between the two sources.
 		return GetBeamPosition(Mathf.Clamp01(criticalStrikeParam)) + new Vector3(0f, 0f, criticalStrikeOffsetZ);
 	}

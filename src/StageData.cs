@@ -366,9 +366,9 @@ public class StageData : SingletonPersistent<StageData> {
 			int cost = GetBossUnlockCost (levelIndex);
 			int starCount = GetBossUnlockStarsEarned (levelIndex); 
 			
-			int topographyLevel = levelIndex - 1;
+			int previousLevel = levelIndex - 1;
 
-			return starCount < cost || !SingletonPersistent<SaveManager>.Instance.IsLevelPassed(stageIndex, topographyLevel);
+			return starCount < cost || !SingletonPersistent<SaveManager>.Instance.IsLevelPassed(stageIndex, previousLevel);
 		}
 		else {
 			int normalLevel = NextNormalLevel(levelIndex, -1);
