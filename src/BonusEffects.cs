@@ -60,8 +60,7 @@ public class BonusEffects : MonoBehaviourBase {
 			// 0.25 each.
 			character.BonusFireAttack(1.0f / shotCount);
 
-			tk2dAnimatedSprite sprite;
-			sprite = SpriteBase.CreateAnimSprite(monoMagicSpritePrefab, "QuickBeamA", Vector3.zero, Quaternion.identity, 1.0f, fireColor);
+			tk2dAnimatedSprite sprite = SpriteBase.CreateAnimSprite(monoMagicSpritePrefab, "QuickBeamA", Vector3.zero, Quaternion.identity, 1.0f, fireColor);
 
 			Vector3 targetPos = targetCharBase.GetRandomBone().position;
 
@@ -105,7 +104,6 @@ public class BonusEffects : MonoBehaviourBase {
 	public void ActivateStamina(Vector3 targetPosition) {
 		AudioController.Play("Thunder Clap", 0.2f, 0, 0);
 
-		Vector3 position = targetPosition;
 		// Life sparks:
 		Color lifeColor = SingletonPersistent<Constants>.Instance.GetMagicColor(MagicColor.Green);
 
@@ -120,7 +118,7 @@ public class BonusEffects : MonoBehaviourBase {
 			Quaternion rotation = Quaternion.Euler(0, 0, rayZRotation * 360);
 
 			tk2dAnimatedSprite lifeSprite = SpriteBase.CreateAnimSprite(monoMagicSpritePrefab, "ExplodeLineA",
-				                                                        position, rotation, 1.0f, lifeColor);
+				                                                        targetPosition, rotation, 1.0f, lifeColor);
 
 			// Width and length each vary by ±variation around their base: width 15–45, length
 			// 360–540 with the defaults.

@@ -160,8 +160,7 @@ public class DropBonus : SpriteBase {
 		Vector3 myPos = transform.position;
 		Vector3 startPos = SpriteBase.ProjectPointToPlane(sourcePosition, myPos.z);
 
-		tk2dAnimatedSprite sprite;
-		sprite = SpriteBase.CreateAnimSprite(monoMagicSpritePrefab, "QuickBeamA", Vector3.zero, Quaternion.identity, 1.0f, color);
+		tk2dAnimatedSprite sprite = SpriteBase.CreateAnimSprite(monoMagicSpritePrefab, "QuickBeamA", Vector3.zero, Quaternion.identity, 1.0f, color);
 
 		SpriteBase.SetEndPoints(sprite, 
 			                    startPos,
@@ -178,8 +177,7 @@ public class DropBonus : SpriteBase {
 		// A point emitRadius units from the pickup, turned to a random angle.
 		Vector3 rotatedPos = rotateBy * new Vector3(0, emitDirection * emitRadius, 0);
 
-		tk2dAnimatedSprite sprite;
-		sprite = SpriteBase.CreateAnimSprite(magicSpritePrefab, null, transform.position + new Vector3(0, 0, magicOffsetZ) + rotatedPos,
+		tk2dAnimatedSprite sprite = SpriteBase.CreateAnimSprite(magicSpritePrefab, null, transform.position + new Vector3(0, 0, magicOffsetZ) + rotatedPos,
 			                                         rotateBy, typeScale, Color.white);
 		// The sprite is created with no clip, then given animClip directly from frame 0.
 		sprite.Stop();

@@ -90,7 +90,7 @@ public class DuelCharacter : MonoBehaviourBase {
 
 			// Position
 			Transform buttonTransform = buttons[i].transform;
-			buttonTransform.position = character.transform.position + (float) i * copyButtonSpacing;
+			buttonTransform.position = character.transform.position + i * copyButtonSpacing;
 		}
 	}
 
@@ -186,7 +186,7 @@ public class DuelCharacter : MonoBehaviourBase {
 		if (shieldTimer > 0) {
 			magicAttackCharge *= 1 - shieldBlockRatio;
 		}
-		return (magicAttackCharge);
+		return magicAttackCharge;
 	}
 
 	/// <summary>

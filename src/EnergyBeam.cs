@@ -202,7 +202,7 @@ public class EnergyBeam : MonoBehaviourBase {
 	public GameObject energyBallPrefab;
 	EnergyBall energyBall = null;
 	
-	System.Collections.Generic.List<EnergyBeamShot> shots;
+	List<EnergyBeamShot> shots;
 
 	Vector3[] _glowVertices;
 	Color[] _glowColors;
@@ -317,7 +317,7 @@ public class EnergyBeam : MonoBehaviourBase {
 			
 		int leftCount = LeftCount;
 		for (int i = 0; i < numPoints; i++) {
-			float t = (float)i / ((float)(numPoints-1));
+			float t = (float)i / (numPoints-1);
 			Vector3 p;
 			if (i < leftCount) {
 				// Local parameter along the left half, 0 at the left source and 1 at the middle.
@@ -392,8 +392,7 @@ public class EnergyBeam : MonoBehaviourBase {
 	/// </summary>
 	public void BlockActivate(float time, Color blockColor) {
 		if (energyBall == null) {
-			GameObject go2 = Singleton<GameManager>.Instance.InstantiateDynamic(energyBallPrefab);
-			energyBall = go2.GetComponent<EnergyBall>();
+			energyBall = Singleton<GameManager>.Instance.InstantiateDynamic(energyBallPrefab).GetComponent<EnergyBall>();
             energyBall.OnTimerComplete += BlockComplete;
 		}
 		energyBall.transform.position = middle.transform.position;

@@ -341,9 +341,7 @@ public class StageData : SingletonPersistent<StageData> {
 	
 	public int GetBossUnlockCost (int levelIndex){
 		// A boss without a cost in its data needs 99 stars.
-		int cost = (LevelData.GetLevelValue (stage, "bossUnlockCost", levelIndex, true) ?? 99).Int;
-		
-		return cost;
+		return (LevelData.GetLevelValue (stage, "bossUnlockCost", levelIndex, true) ?? 99).Int;
 	}
 
 
@@ -373,9 +371,7 @@ public class StageData : SingletonPersistent<StageData> {
 		else {
 			int normalLevel = NextNormalLevel(levelIndex, -1);
 
-			bool locked = !SingletonPersistent<SaveManager>.Instance.IsLevelPassed(stageIndex, normalLevel);
-			
-			return locked;
+			return !SingletonPersistent<SaveManager>.Instance.IsLevelPassed(stageIndex, normalLevel);
 		}
 
 	}
@@ -424,9 +420,7 @@ public class StageData : SingletonPersistent<StageData> {
 	public int NextPlayableLevel (int levelIndex){
 		
 		if (IsBossLevel (levelIndex)) {
-			int nextLevel = NextNormalLevel (levelIndex, 1);
-
-			return nextLevel;
+			return NextNormalLevel (levelIndex, 1);
 		} else {
 			int nextLevel = levelIndex + 1;
 			
@@ -465,7 +459,7 @@ public class StageData : SingletonPersistent<StageData> {
     /// </summary>
     public int LastUnlockedLevel()
     {
-        int highestIndex = LevelCount - 1; ;
+        int highestIndex = LevelCount - 1;
 		int lastUnlockedIndex = highestIndex;
         
         for (; lastUnlockedIndex >= 0; lastUnlockedIndex--) {
