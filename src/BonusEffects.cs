@@ -225,8 +225,6 @@ public class BonusEffects : MonoBehaviourBase {
 				                    true, // Randomize order
 				                    electricWidth);
 
-			ShockButton(targetPositions);
-
 			yield return new WaitForSeconds(electricDelay * Random.value);
 		}
 	}
