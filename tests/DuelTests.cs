@@ -17,7 +17,7 @@ public class DuelTests : EngineTest {
 		return () => done;
 	}
 
-	// Job 6: the AI casts its copied gems, a tap casts the player's gem, attacks push the beam, one Win and one Defeat.
+	// The AI casts its copied gems, a tap casts the player's gem, attacks push the beam, one Win and one Defeat.
 	[Fact]
 	public void Duel_AiAndTappedGemsPushBeam_UntilOneWinsOneIsDefeated() {
 		MagicFightManager fight = Fight(true, false, 2, 0);
@@ -47,7 +47,7 @@ public class DuelTests : EngineTest {
 		Assert.Equal("Win", aiDone());
 	}
 
-	// Job 7: the beam between two characters: meshes, block orb (stacked, permanent through the toggles), critical strike, sparks burst, speed, lights, toggles.
+	// The beam between two characters: meshes, block orb (stacked, permanent through the toggles), critical strike, sparks burst, speed, lights, toggles.
 	[Fact]
 	public void EnergyBeam_On_BuildsMeshes_BlocksMarksBurstsLightsAndToggles() {
 		Managers();
@@ -97,7 +97,7 @@ public class DuelTests : EngineTest {
 		Assert.True(other.Find("LeftCoreMesh").gameObject.activeSelf);
 	}
 
-	// Job 8: one attack per fire bonus shot; stamina rays, ice spikes, electric arcs; ShootMagic ends in a sparks burst.
+	// One attack per fire bonus shot; stamina rays, ice spikes, electric arcs; ShootMagic ends in a sparks burst.
 	[Fact]
 	public void BonusEffects_FireBonusAttacksPerShot_RaysSpikesArcs_ShootMagicBurstsSparks() {
 		MagicFightManager fight = Fight(true, true, 1, 1);
@@ -132,7 +132,7 @@ public class DuelTests : EngineTest {
 		Assert.InRange(sparks.emission.rate.constantMax, 15f, 150f);
 	}
 
-	// Job 9: a coin and a heart; a tap on it and a drag across it call back; Finish once after aliveDuration.
+	// A coin and a heart; a tap on it and a drag across it call back; Finish once after aliveDuration.
 	[Fact]
 	public void DropBonus_CoinAndHeart_TapAndDragCallBack_FinishesOnce() {
 		Managers();
@@ -167,7 +167,7 @@ public class DuelTests : EngineTest {
 		Assert.Equal(1, WithClip("UnrevealA"));
 	}
 
-	// Job 10: ShootFire's Fire travels to its target emitting its three systems, its mesh drawing the trails, then removes itself.
+	// ShootFire's Fire travels to its target emitting its three systems, its mesh drawing the trails, then removes itself.
 	[Fact]
 	public void ShootFire_FireTravelsEmitsAndRemovesItself() {
 		Managers();
